@@ -363,7 +363,7 @@ namespace ValraRel
 					pageCount = 1;
 				for (int i  =1; i <= pageCount; i++)
 				{
-					result = await PrintController.Instance.PrintPdfAsync(IniPrinterExe,filePath, printerName, 0, 0);
+					result = await BrisaTra.PrintController.Instance.PrintPdfAsync(IniPrinterExe,filePath, printerName, 0, 0);
 				}
 
 				if (result == 0)

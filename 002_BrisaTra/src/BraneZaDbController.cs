@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Data.SQLite;
-using INIFileParser;
 
 namespace BrisaTra
 {

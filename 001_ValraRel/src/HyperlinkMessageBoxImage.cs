@@ -1,0 +1,10 @@
+namespace ValraRel
+{
+    /// <summary>
+    /// The icons HyperlinkMessageBox.Show offers.
+    /// </summary>
+    public enum HyperlinkMessageBoxImage
+    {
+        Asterisk
+    }
+}
