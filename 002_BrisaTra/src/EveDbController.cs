@@ -366,9 +366,9 @@ namespace BrisaTra
                     bookingItem.SgCylROCColorTx = inspection.ring_color;
                     bookingItem.SgCylROCColor2Tx = inspection.ring_color;
                     bookingItem.SgCylHydroBl = inspection.type == 2; // BraneZa Type (1 Visual, 2 Hydrostatic)
-                    // Month comes first: month 4 and year 2019 give "04/2019". D2 pads but never
-                    // shortens, so the year keeps all its digits.
-                    bookingItem.SgCylLastHydroTx = string.Format("{0:D2}/{1:D2}", inspection.mark_latest_month, inspection.mark_latest_year); // BraneZa Latest ring
+                    // Month comes first: month 4 and year 2019 give "04/2019". The month and year are
+                    // text, which D2 leaves as it is, so the month is padded to two digits first.
+                    bookingItem.SgCylLastHydroTx = string.Format("{0:D2}/{1:D2}", (inspection.mark_latest_month ?? "").PadLeft(2, '0'), inspection.mark_latest_year); // BraneZa Latest ring
                     bookingItem.SgCylPaintConditionTx = inspection.external_paint_condition; // BraneZa
                     // Flags are appended in fixed order, each with a trailing space. Minor
                     // corrosion plus serious oxidation gives "Minor Corrosion. Serious Oxidation.
