@@ -16,6 +16,32 @@ namespace BraneZa.Tests
         public const string PrintKey = "5d0c7b3a-6e1f-4a2b-8c9d-0e1f2a3b4c5d";
         public const string ServiceKey = "9e8d7c6b-5a4f-4e3d-2c1b-0a9f8e7d6c5b";
 
+        /// <summary>The checkout, found above the test program's folder.</summary>
+        public static string RepoRoot
+        {
+            get
+            {
+                DirectoryInfo folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!Directory.Exists(Path.Combine(folder.FullName, "stubs")))
+                {
+                    folder = folder.Parent;
+                }
+                return folder.FullName;
+            }
+        }
+
+        /// <summary>The printer stand-in that test.sh builds; it spools beside itself.</summary>
+        public static string PrinterExe
+        {
+            get { return Path.Combine(RepoRoot, "stubs", "printer", "bin", "PDFtoPrinter.exe"); }
+        }
+
+        public static string[] Spooled(string printer, string name)
+        {
+            string folder = Path.Combine(RepoRoot, "stubs", "printer", "bin", "spool", printer);
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, "*" + name) : new string[0];
+        }
+
         public static void UseOrganisation(string apiKey)
         {
             BraneZaSettings.Instance.BraneZaServerAddress = ServerAddress;
