@@ -4,7 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build BraneZaConnector.slnx
-dotnet build stubs/printer -o stubs/printer/bin -v q -nologo
+dotnet build stubs/printer -o stubs/printer/bin -v q -nologo -clp:ErrorsOnly
 export INSPECTION_SERVICE_DATA=$PWD/tests/bin/inspection-service.json
 cp tests/data/inspection-service.json "$INSPECTION_SERVICE_DATA"
 bash stubs/eve/eve.sh start

@@ -5,6 +5,7 @@
 # T-SQL forms into PostgreSQL.
 #   bash stubs/eve/eve.sh start    # data source localhost, database Eve, login eve / eve
 #   bash stubs/eve/eve.sh stop
+#   bash stubs/eve/eve.sh sql FILE   # runs FILE in database Eve as login eve
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 data=$here/data
@@ -32,11 +33,14 @@ start)
     printf '[%s]\nDescription=PostgreSQL standing in for SQL Server\nDriver=%s\n' "$driver" \
         "$(dpkg -L odbc-postgresql | grep '/psqlodbcw.so$')" > "$data/odbcinst.ini"
     odbcinst -i -d -f "$data/odbcinst.ini" >/dev/null
-    dotnet build "$here/proxy" -o "$here/bin" -v q -nologo >/dev/null
+    dotnet build "$here/proxy" -o "$here/bin" -v q -nologo -clp:ErrorsOnly >/dev/null
     nohup dotnet "$here/bin/EveProxy.dll" 5432 "$socket/.s.PGSQL.5433" > "$data/proxy.log" 2>&1 &
     echo $! > "$data/proxy.pid"
     for _ in $(seq 50); do grep -q 'Eve proxy' "$data/proxy.log" && break; sleep 0.2; done
     echo "Eve stand-in: SERVER=localhost;DATABASE=Eve;UID=eve;PWD=eve (driver \"$driver\")"
+    ;;
+sql)
+    as_postgres "$pg/psql" -h "$socket" -p 5433 -U eve -d Eve -v ON_ERROR_STOP=1 -q -f - < "$2"
     ;;
 stop)
     [ -f "$data/proxy.pid" ] && kill "$(cat "$data/proxy.pid")" 2>/dev/null || true
@@ -44,7 +48,7 @@ stop)
     as_postgres "$pg/pg_ctl" -D "$data/cluster" -m fast -w stop >/dev/null 2>&1 || true
     ;;
 *)
-    echo "usage: $0 start|stop" >&2
+    echo "usage: $0 start|stop|sql FILE" >&2
     exit 2
     ;;
 esac

@@ -11,7 +11,7 @@ case "${1:-}" in
 start)
     data=$(realpath "$2")
     port=${3:-5080}
-    dotnet build "$here" -o "$here/bin" -v q -nologo >/dev/null
+    dotnet build "$here" -o "$here/bin" -v q -nologo -clp:ErrorsOnly >/dev/null
     nohup dotnet "$here/bin/InspectionService.dll" --urls "http://127.0.0.1:$port" --data "$data" \
         > "$here/bin/service.log" 2>&1 &
     echo $! > "$pidfile"
