@@ -37,6 +37,8 @@ namespace BraneZa.Tests
             EveDbController.Instance.CloseConnection();
             Exception error = Assert.Throws<Exception>(() => EveDbController.Instance.EnsureConnection(ConnectionString("NoSuchDatabase")));
             Assert.StartsWith(BraneZaErrors.EveDatabaseConnectionError, error.Message);
+            Assert.True(EveDbController.Instance.EnsureConnection("DRIVER=" + OdbcHelper.GetBestSqlServerDriver() + ";SERVER=localhost;DATABASE=Eve;TRUSTED_CONNECTION=Yes;"));
+            EveDbController.Instance.CloseConnection();
             Assert.True(EveDbController.Instance.EnsureConnection(ConnectionString()));
             Assert.True(EveDbController.Instance.IsOpen());
         }

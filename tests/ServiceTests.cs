@@ -19,6 +19,8 @@ namespace BraneZa.Tests
         {
             File.Delete(IniFile);
             Assert.False(new Scheduler().SetupService());
+            string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BraneZaConnectorService.exe.log"));
+            Assert.Contains("Error: Configuration file not found.", log);
             StandIns.UseOrganisation(StandIns.ServiceKey);
             Assert.True(BraneZaSettings.Instance.WriteFile(IniFile));
             Assert.True(new Scheduler().SetupService());

@@ -39,5 +39,15 @@ namespace BraneZa.Tests
         {
             Assert.False(BraneZaSettings.Instance.ReadFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ini")));
         }
+
+        [Fact]
+        public void TheShippedDefaultsReadAsAnUnconfiguredSetup()
+        {
+            Assert.True(BraneZaSettings.Instance.ReadFile(Path.Combine(StandIns.RepoRoot, "001_ValraRel", "braneza.defaults.ini")));
+            Assert.False(BraneZaSettings.Instance.IsConfigured);
+            Assert.Equal("PDFtoPrinter.exe", BraneZaSettings.Instance.PrinterExe);
+            Assert.Equal(5, BraneZaSettings.Instance.BraneZaServiceInterval);
+            Assert.Equal("", BraneZaSettings.Instance.BraneZaServerApiKey);
+        }
     }
 }
