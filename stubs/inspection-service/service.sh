@@ -19,8 +19,13 @@ start)
     echo "Inspection service stand-in: BraneZaServerAddress=http://127.0.0.1:$port/ (data $data)"
     ;;
 stop)
-    [ -f "$pidfile" ] && kill "$(cat "$pidfile")" 2>/dev/null || true
-    rm -f "$pidfile"
+    if [ -f "$pidfile" ]; then
+        pid=$(cat "$pidfile")
+        kill "$pid" 2>/dev/null || true
+        # ASP.NET Core shuts down gracefully; wait so that the port is free again.
+        for _ in $(seq 100); do kill -0 "$pid" 2>/dev/null || break; sleep 0.2; done
+        rm -f "$pidfile"
+    fi
     ;;
 *)
     echo "usage: $0 start DATAFILE [PORT] | stop" >&2
