@@ -132,9 +132,8 @@ namespace BraneZaConnectorService
           }
           catch (Exception) { }
 
-          // Sets the stop flag, so no later timer tick does any work even though the process keeps
-          // running.
-          this.OnStop();
+          // Asks the service manager to stop the service, which runs OnStop.
+          this.Stop();
         }
 
       }
