@@ -186,16 +186,13 @@ namespace BrisaTra {
 
             // SgCylAbrasionsIn, 26, float, not null
             if (reader[ix] != null && !reader.IsDBNull(ix)) {
-                // The (int?) cast is an unboxing cast, so it succeeds only when the provider
-                // returns a boxed Int32 for this column. Any other numeric type throws
-                // InvalidCastException.
-                this.SgCylAbrasionsIn = Convert.ToInt32(((int?)reader[ix]).GetValueOrDefault());
+                this.SgCylAbrasionsIn = Convert.ToInt32(reader[ix]);
             }
             ix++;
 
             // SgCylConditionIn, 27, float, not null
             if (reader[ix] != null && !reader.IsDBNull(ix)) {
-                this.SgCylConditionIn = Convert.ToInt32(((int?)reader[ix]).GetValueOrDefault());
+                this.SgCylConditionIn = Convert.ToInt32(reader[ix]);
             }
             ix++;
 
