@@ -308,11 +308,9 @@ namespace BrisaTra
                     cylinder_color = JsonHelper.ValueOrDefault(jsonObject, "cylinder_color", "", true);
                     cylinder_volume = JsonHelper.ValueOrDefault(jsonObject, "cylinder_volume", 0.0d);
                     cylinder_volume_unit = JsonHelper.ValueOrDefault(jsonObject, "cylinder_volume_unit", "", true);
-                    // The integer default selects the int overload, so a fractional fill or test
-                    // pressure may not survive the read.
-                    cylinder_fill_pressure = JsonHelper.ValueOrDefault(jsonObject, "cylinder_fill_pressure", 0);
+                    cylinder_fill_pressure = JsonHelper.ValueOrDefault(jsonObject, "cylinder_fill_pressure", 0.0d);
                     cylinder_fill_pressure_unit = JsonHelper.ValueOrDefault(jsonObject, "cylinder_fill_pressure_unit", "", true);
-                    cylinder_test_pressure = JsonHelper.ValueOrDefault(jsonObject, "cylinder_test_pressure", 0);
+                    cylinder_test_pressure = JsonHelper.ValueOrDefault(jsonObject, "cylinder_test_pressure", 0.0d);
                     cylinder_test_pressure_unit = JsonHelper.ValueOrDefault(jsonObject, "cylinder_test_pressure_unit", "", true);
                     cylinder_manufacturer_name = JsonHelper.ValueOrDefault(jsonObject, "cylinder_manufacturer_name", "", true);
                     cylinder_manufacturer_short_name = JsonHelper.ValueOrDefault(jsonObject, "cylinder_manufacturer_short_name", "", true);
