@@ -34,6 +34,7 @@ namespace BrisaTra
                 {
                     c = new OdbcCommand("SELECT CCCostCenterId, CCCostCenterTx FROM T_CCCostCenter WHERE CCUnavailableBl = 0 ORDER BY CCCostCenterTx ASC", EveDbController.Instance.Connection);
                 }
+                using (c)
                 using (var r = c.ExecuteReader())
                 {
                     while (r.Read())

@@ -31,6 +31,7 @@ namespace BrisaTra
                 {
                     odbcCommand = new OdbcCommand("SELECT EmEmpId, EmInitialsTx_N FROM T_EmEmp WHERE EmUnavailableBl = 0 ORDER BY EmEmpId ASC", EveDbController.Instance.Connection);
                 }
+                using (odbcCommand)
                 using (OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader())
                 {
                     while (odbcDataReader.Read())

@@ -32,6 +32,7 @@ namespace BrisaTra {
                 }
 
 
+                using (cmd)
                 using (OdbcDataReader rowReader = cmd.ExecuteReader()) {
 
                     while (rowReader.Read()) {

@@ -33,6 +33,7 @@ namespace BrisaTra
                     command = new OdbcCommand("SELECT SoStoreId, SoStoreNameTx, SoResortTx_N, SoStoreNoTx FROM T_SoStore ORDER BY SoStoreNameTx", EveDbController.Instance.Connection);
                 }
 
+                using (command)
                 using (OdbcDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())

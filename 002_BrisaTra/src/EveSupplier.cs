@@ -34,6 +34,7 @@ namespace BrisaTra
                     command = new OdbcCommand("SELECT SuSupplierId, SuSupplierTx FROM T_SuSupplier ORDER BY SuSupplierTx", EveDbController.Instance.Connection);
                 }
 
+                using (command)
                 using (OdbcDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())

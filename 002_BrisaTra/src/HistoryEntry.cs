@@ -88,9 +88,12 @@ namespace BrisaTra
                 command.Parameters.Add(new SQLiteParameter("@NOTES", Notes));
                 command.Parameters.Add(new SQLiteParameter("@FILEPATH", Filepath));
                 command.Parameters.Add(new SQLiteParameter("@URL", Url));
-                if (command.ExecuteNonQuery() > 0)
+                using (command)
                 {
-                    OK = true;
+                    if (command.ExecuteNonQuery() > 0)
+                    {
+                        OK = true;
+                    }
                 }
             }
             return OK;
