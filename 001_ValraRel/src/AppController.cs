@@ -157,10 +157,12 @@ namespace ValraRel
 					AccessPermissions.SetDirectoryFullAccessPermissionsForEveryone(IniBraneZaServiceArchiveFolder);
 				}
 
+				BuildConnectionString();
 				BraneZaSettings.Instance.IsConfigured = IniIsConfigured;
 				BraneZaSettings.Instance.UseEve = IniUseEve;
 				BraneZaSettings.Instance.UseEveCloud = IniUseEveCloud;
 				BraneZaSettings.Instance.Debug = IniDebug;
+				BraneZaSettings.Instance.EveDriverName = IniEveDriverName;
 				BraneZaSettings.Instance.EveDatabaseName = IniEveDatabaseName;
 				BraneZaSettings.Instance.EveDataSourceName = IniEveDataSourceName;
 				BraneZaSettings.Instance.EveDatabaseConnectionString = IniEveDatabaseConnectionString;
@@ -193,9 +195,8 @@ namespace ValraRel
 				BraneZaSettings.Instance.BraneZaServerPassword = IniBraneZaServerPassword;
 				BraneZaSettings.Instance.BraneZaServerRememberMe = IniBraneZaServerRememberMe;
 				BraneZaSettings.Instance.PrintTestPageFilename = IniPrintTestPageFilename;
-				BuildConnectionString();
 				BraneZaSettings.Instance.WriteFile("braneza.ini");
-				AccessPermissions.SetFileFullAccessPermissionsForEveryone(BraneZaSettings.Instance.GetFilename());
+				AccessPermissions.SetFileFullAccessPermission(BraneZaSettings.Instance.GetFilename(), AccessPermissions.GetLocalSystemUserName());
 				return true;
 			}
 			catch (Exception e)
