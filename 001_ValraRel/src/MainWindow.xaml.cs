@@ -133,7 +133,7 @@ public partial class MainWindow
     }
     catch (Exception ex)
     {
-      ShowError("Error retrieving test station information from BraneZa.", ex.Message);
+      ShowError("Error retrieving test station information from BraneZa.", ex);
     }
 
     return inspectionStation;
@@ -204,7 +204,7 @@ public partial class MainWindow
       if (!File.Exists(BraneZaSettings.Instance.GetFilename()))
       {
         File.Copy(iniDefaultsFilename, BraneZaSettings.Instance.GetFilename());
-        AccessPermissions.SetFileFullAccessPermissionsForEveryone(BraneZaSettings.Instance.GetFilename());
+        AccessPermissions.SetFileFullAccessPermission(BraneZaSettings.Instance.GetFilename(), AccessPermissions.GetLocalSystemUserName());
       }
 
       File.Copy(BraneZaSettings.Instance.GetFilename(), iniRevertFilename);
@@ -538,6 +538,7 @@ public partial class MainWindow
         {
           sc.Stop();
           labelServiceStatus.Content = "Stopping";
+          sc.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
         }
       }
     }
@@ -553,7 +554,7 @@ public partial class MainWindow
     try
     {
       ServiceRunning = false;
-      System.ServiceProcess.ServiceController sc = new(BraneZaSettings.Instance.BraneZaServiceName);
+      using System.ServiceProcess.ServiceController sc = new(BraneZaSettings.Instance.BraneZaServiceName);
 
       switch (sc.Status)
       {
