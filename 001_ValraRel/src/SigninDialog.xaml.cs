@@ -55,7 +55,7 @@ namespace ValraRel
                     switch (this.comboBoxCountry.Text)
                     {
                         case "New Zealand":
-                            BraneZaSettings.Instance.BraneZaServerAddress = "https://www.service-portal.example";
+                            BraneZaSettings.Instance.BraneZaServerAddress = "https://nz.service-portal.example";
                             break;
                         case "Australia":
                             BraneZaSettings.Instance.BraneZaServerAddress = "https://au.service-portal.example";
