@@ -56,6 +56,9 @@ namespace ValraRel
 			{
 				using (new WaitCursor())
 				{
+					// This is cleared before the attempt, so a failed or throwing test leaves Next
+					// disabled.
+					AppController.Instance.EveConnectionSuccess = false;
 					AppController.Instance.IniEveDriverName = OdbcHelper.GetBestSqlServerDriver();
 					AppController.Instance.IniEveDataSourceName = textBoxDataSource.Text;
 					AppController.Instance.IniEveDatabaseName = textBoxDatabase.Text;
@@ -63,9 +66,6 @@ namespace ValraRel
 					AppController.Instance.IniEveDatabaseUsername = textBoxUsername.Text;
 					AppController.Instance.IniEveDatabasePassword = passwordBoxPassword.Password;
 					AppController.Instance.BuildConnectionString();
-					// This is cleared before the attempt, so a failed or throwing test leaves Next
-					// disabled.
-					AppController.Instance.EveConnectionSuccess = false;
 
 					// The earlier connection is closed first, so the test is made against the new
 					// connection string.
@@ -89,6 +89,13 @@ namespace ValraRel
 
 		protected override void ButtonNext_Click(object sender, RoutedEventArgs e)
 		{
+			// Eve is deselected, or local: the locked fields are not taken, the page is passed through.
+			if ((!AppController.Instance.IniUseEve) || (!AppController.Instance.IniUseEveCloud))
+			{
+				base.ButtonNext_Click(sender, e);
+				return;
+			}
+
 			// Settings are read again from the fields, so edits made after Test are still kept.
 			AppController.Instance.IniEveDriverName = OdbcHelper.GetBestSqlServerDriver();
 			AppController.Instance.IniEveDataSourceName = textBoxDataSource.Text;

@@ -418,6 +418,12 @@ namespace ValraRel
 		/// </summary>
 		protected override void ButtonNext_Click( object sender, RoutedEventArgs e )
 		{
+			// Without the database the combo boxes are empty, so there are no IDs to take.
+			if( AppController.Instance.IniUseEve == false ) {
+				base.ButtonNext_Click( sender, e );
+				return;
+			}
+
 			// The display texts are saved as shown, so a manual choice made after the automatic
 			// defaults is the one that is stored.
 			AppController.Instance.IniEveStoreNameId = comboBoxStore.Text;

@@ -87,6 +87,9 @@ namespace ValraRel
 			{
 				using (new WaitCursor())
 				{
+					// This is cleared before the attempt, so a failed or throwing test leaves Next
+					// disabled.
+					AppController.Instance.EveConnectionSuccess = false;
 					AppController.Instance.IniEveDriverName = OdbcHelper.GetBestSqlServerDriver();
 					AppController.Instance.IniEveDataSourceName = comboBoxDataSource.Text;
 					AppController.Instance.IniEveDatabaseName = textBoxDatabase.Text;
@@ -96,9 +99,6 @@ namespace ValraRel
 					AppController.Instance.IniEveDatabaseUsername = textBoxUsername.Text;
 					AppController.Instance.IniEveDatabasePassword = passwordBoxPassword.Password;
 					AppController.Instance.BuildConnectionString();
-					// This is cleared before the attempt, so a failed or throwing test leaves Next
-					// disabled.
-					AppController.Instance.EveConnectionSuccess = false;
 
 					EveDbController.Instance.CloseConnection();
 					if (EveDbController.Instance.EnsureConnection(AppController.Instance.IniEveDatabaseConnectionString))
@@ -181,6 +181,13 @@ namespace ValraRel
 
 		protected override void ButtonNext_Click(object sender, RoutedEventArgs e)
 		{
+			// Eve is deselected, or cloud: the locked fields are not taken, the page is passed through.
+			if ((!AppController.Instance.IniUseEve) || (AppController.Instance.IniUseEveCloud))
+			{
+				base.ButtonNext_Click(sender, e);
+				return;
+			}
+
 			AppController.Instance.IniEveDriverName = OdbcHelper.GetBestSqlServerDriver();
 			// Values are re-read from the controls, so edits made after Test are kept.
 			AppController.Instance.IniEveDataSourceName = comboBoxDataSource.Text;

@@ -33,8 +33,8 @@ namespace ValraRel
 			if ((AppController.Instance.Printers == null) || (AppController.Instance.Printers.Count == 0))
 			{
 				AppController.Instance.FindPrinters();
-				PopulatePrinters();
 			}
+			PopulatePrinters();
 
 			// A saved printer name replaces the default that PopulatePrinters selected.
 			if (!string.IsNullOrEmpty(AppController.Instance.IniPrinterName))
